@@ -17,6 +17,7 @@ pending; echo new > "$d/Update/a.txt"; echo old > "$d/a.txt"; echo b > "$d/Updat
 check "update" '[ "$out" = "$caption: 更新成功!
 Gizmo.exe started" ] && [ "$(cat "$d/a.txt")" = new ] && [ -f "$d/b.txt" ] && [ ! -e "$d/Update" ]'
 
+# The subshell reaps the copy of sleep, so no zombie named Gizmo outlives it.
 pending; cp "$(command -v sleep)" "$d/Gizmo"; ("$d/Gizmo" 3; :) & sleep 0.5; run $token
 check "waiting for Gizmo to close" '! pgrep -x Gizmo && [ -f "$d/Gizmo.exe" ] && [ ! -e "$d/Update" ]'
 

@@ -56,13 +56,25 @@ namespace UpdateHelper
         }
         private static Boolean CanContinue()
         {
-            foreach (Process process in Process.GetProcesses())
+            Process[] processes = Process.GetProcesses();
+            try
             {
-                // This is a substring match, so any process whose name contains "Gizmo" holds up
-                // the update.
-                if (process.ProcessName.Contains("Gizmo"))
+                foreach (Process process in processes)
                 {
-                    return false;
+                    // This is a substring match, so any process whose name contains "Gizmo" holds up
+                    // the update.
+                    if (process.ProcessName.Contains("Gizmo"))
+                    {
+                        return false;
+                    }
+                }
+            }
+            finally
+            {
+                // Every process object is released, also those after a match.
+                foreach (Process process in processes)
+                {
+                    process.Dispose();
                 }
             }
             return true;
